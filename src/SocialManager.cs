@@ -196,6 +196,7 @@ public class SocialManager : Ex.MonoBehaviourEx
         if (count <= 0)
         {
             var leaderboard = PlayGamesPlatform.Instance.CreateLeaderboard();
+            leaderboard.id = id;
             leaderboard.LoadScores((success) =>
             {
                 if (success)
