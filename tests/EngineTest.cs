@@ -56,11 +56,14 @@ public abstract class EngineTest : IDisposable
         }
     }
 
-    // Plays as a player would, tapping once for each floor after which the path turns:
+    Floor previous;
+    Floor landed;
+    bool tapped;
+
+    // Plays on for a number of floors as a player would, tapping once for each floor after which the path turns:
     // early in the roll from that floor, or late in the roll onto it.
-    protected static void Steer(int floors, bool late)
+    protected void Steer(int floors, bool late)
     {
-        Floor previous = null, landed = null, tapped = null;
         for (int count = 0; count < floors; Engine.Step())
         {
             var cube = Find<CubeRoll>();
@@ -68,14 +71,15 @@ public abstract class EngineTest : IDisposable
             {
                 previous = landed;
                 landed = cube.collidedFloor;
+                tapped = false;
                 ++count;
             }
             var from = late ? landed : previous;
             var corner = late ? landed?.nextFloor : landed;
-            if (from != null && corner?.nextFloor != null && corner != tapped && cube.isRoll && (0.5f <= cube.rollWeight) == late
+            if (from != null && corner?.nextFloor != null && !tapped && cube.isRoll && (0.5f <= cube.rollWeight) == late
                 && Vector3.Dot(Direction(from, corner), Direction(corner, corner.nextFloor)) < 0.5f)
             {
-                tapped = corner;
+                tapped = true;
                 Engine.Press("Fire1");
             }
         }
