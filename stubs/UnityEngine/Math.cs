@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-
-        public override string ToString() { return $"({x:F2}, {y:F2})"; }
     }
 
     public struct Vector3
@@ -135,8 +133,6 @@ namespace UnityEngine
             this.b = b;
             this.a = a;
         }
-
-        public override string ToString() { return $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})"; }
     }
 
     public static class Mathf
