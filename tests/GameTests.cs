@@ -144,10 +144,11 @@ public class GameTests : EngineTest
         Run("click play", "wait 1");
         var camera = Find<Camera>().transform;
         var cube = Find<CubeRoll>().transform;
-        var offset = camera.position - cube.position;
+        var start = camera.position;
+        var offset = start - cube.position;
         Steer(8, false);
         Assert.True((camera.position - cube.position - offset).magnitude < 2f);
-        Assert.True((camera.position + cube.position).magnitude > 4f);
+        Assert.True((camera.position - start).magnitude > 4f);
     }
 
     [Fact]
