@@ -54,6 +54,8 @@ public class GameTests : EngineTest
         generator.floorCountPerColorChanging = 4;
         StepUntil(() => Find<CubeRoll>().collidedFloor != null);
         var origin = Find<CubeRoll>().collidedFloor.gameObject;
+        Run("wait 5");
+        Assert.True(Find<CubeRoll>().transform.position.z > 0.1f);
         Steer(8, true);
         Steer(6, false);
 
@@ -63,6 +65,7 @@ public class GameTests : EngineTest
         var floors = UnityEngine.Object.FindObjectsOfType<Floor>();
         Assert.All(floors.Where(floor => ColorOf(floor).Equals(grey)), floor => Assert.True(generator.IsInCamera(floor.transform.position)));
         Assert.False(origin.activeSelf && origin.transform.position.Equals(Vector3.zero));
+        Assert.True(generator.IsInCamera(cube.collidedFloor.nextFloor.nextFloor.transform.position));
 
         // Four floors a level: 4 * 1 + 4 * 2 + 4 * 3 + 2 * 4.
         Assert.Contains("GameScore 32|Level LEVEL 4", Texts);
