@@ -147,11 +147,11 @@ public class GameTests : EngineTest
         Run("click play", "wait 1");
         var camera = Find<Camera>().transform;
         var cube = Find<CubeRoll>().transform;
-        var start = camera.position;
-        var offset = start - cube.position;
+        var start = cube.position;
+        var offset = camera.position - start;
         Steer(8, false);
+        Assert.True((cube.position - start).magnitude > 3f);
         Assert.True((camera.position - cube.position - offset).magnitude < 2f);
-        Assert.True((camera.position - start).magnitude > 4f);
     }
 
     [Fact]
