@@ -20,7 +20,6 @@ public static class GameScene
     public static void Build()
     {
         var game = State<SceneState>("Game", null);
-        game.stateName = "Game";
         State<InitAdsState>("InitAds", game);
         var ready = State<ReadyState>("Ready", game);
         var initSocial = State<InitSocialState>("InitSocial", ready);
@@ -123,14 +122,15 @@ public static class GameScene
         return MonoBehaviourEx.InstantiateEx(prefab, parent, MonoBehaviourEx.InstantiateFlag.None);
     }
 
-    static T State<T>(string name, GameState parent) where T : GameState
+    public static T State<T>(string name, GameState parent) where T : GameState
     {
         var state = Make<T>(name, parent?.transform);
+        state.stateName = name;
         parent?.defaultChildStates.Add(state);
         return state;
     }
 
-    static T Make<T>(string name, Transform parent) where T : Component
+    public static T Make<T>(string name, Transform parent) where T : Component
     {
         var go = new GameObject(name, typeof(T));
         go.transform.parent = parent;

@@ -16,21 +16,17 @@ public class LibraryTests : EngineTest
 {
     static SceneState SceneRoot(string name, params string[] children)
     {
-        var root = new GameObject(name, typeof(SceneState)).GetComponent<SceneState>();
-        root.stateName = name;
+        var root = GameScene.State<SceneState>(name, null);
         foreach (var child in children)
         {
-            var state = new GameObject(child, typeof(GameState)).GetComponent<GameState>();
-            state.stateName = child;
-            state.transform.parent = root.transform;
-            root.defaultChildStates.Add(state);
+            GameScene.State<GameState>(child, root);
         }
         return root;
     }
 
     static T Make<T>(string name) where T : Component
     {
-        return new GameObject(name, typeof(T)).GetComponent<T>();
+        return GameScene.Make<T>(name, null);
     }
 
     [Fact]

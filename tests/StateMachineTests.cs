@@ -21,15 +21,6 @@ public class StateMachineTests : EngineTest
     {
     }
 
-    static T State<T>(string name, GameState parent) where T : GameState
-    {
-        var state = new GameObject(name, typeof(T)).GetComponent<T>();
-        state.stateName = name;
-        state.transform.parent = parent?.transform;
-        parent?.defaultChildStates.Add(state);
-        return state;
-    }
-
     [Fact]
     public void RootActivatesFirstBranchThenStatesMoveAlongAndCallbacksComeInOrder()
     {
@@ -37,12 +28,12 @@ public class StateMachineTests : EngineTest
         Other b = null;
         Engine.Build(() =>
         {
-            root = State<Recorder>("Root", null);
-            a = State<Recorder>("A", root);
-            b = State<Other>("B", root);
+            root = GameScene.State<Recorder>("Root", null);
+            a = GameScene.State<Recorder>("A", root);
+            b = GameScene.State<Other>("B", root);
             b.stateId = 7;
-            a1 = State<Recorder>("A1", a);
-            a2 = State<Recorder>("A2", a);
+            a1 = GameScene.State<Recorder>("A1", a);
+            a2 = GameScene.State<Recorder>("A2", a);
         });
         Recorder.log.Clear();
         Engine.Step(2);
