@@ -88,12 +88,12 @@ namespace UnityEngine
                 body.velocity.y += gravity * dt;
                 body.transform.position += body.velocity * dt;
                 var box = body.GetComponent<BoxCollider>();
-                foreach (var other in boxes)
+                if (box == null)
                 {
-                    if (box == null || other.gameObject == body.gameObject)
-                    {
-                        continue;
-                    }
+                    continue;
+                }
+                foreach (var other in boxes.Where(b => b.gameObject != body.gameObject))
+                {
                     Bounds a = box.bounds, b = other.bounds;
                     var overlap = Vector3.Min(a.max, b.max) - Vector3.Max(a.min, b.min);
                     if (overlap.x <= contact || overlap.y <= contact || overlap.z <= contact)
