@@ -21,6 +21,14 @@ public class StateMachineTests : EngineTest
     {
     }
 
+    class Switcher : Recorder
+    {
+        public bool late;
+
+        public override void OnStateUpdate() { if (!late) { ActiveSiblingState<Other>(); } }
+        public override void OnStateLateUpdate() { if (late) { ActiveSiblingState<Other>(); } }
+    }
+
     [Fact]
     public void RootActivatesFirstBranchThenStatesMoveAlongAndCallbacksComeInOrder()
     {
@@ -62,6 +70,17 @@ public class StateMachineTests : EngineTest
         Engine.Step();
         Assert.True(a == null && a1 == null);
         Assert.Same(b, root.ActivatedState);
+
+        foreach (var late in new[] { false, true })
+        {
+            var c = GameScene.Make<Switcher>("C", null);
+            c.late = late;
+            c.destroyWhenDeactive = true;
+            root.ActiveState(c);
+            Engine.Step();
+            Assert.Same(b, root.ActivatedState);
+            Assert.Null(root.GetState("C"));
+        }
     }
 
     [Fact]

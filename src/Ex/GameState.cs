@@ -321,7 +321,7 @@ namespace Ex
 
             OnStateUpdate();
 
-            foreach (var child in childStates)
+            foreach (var child in childStates.ToArray())
             {
                 child.UpdateRecursively();
             }
@@ -339,7 +339,7 @@ namespace Ex
                 OnStatePostUpdateFirst();
             }
 
-            foreach (var child in childStates)
+            foreach (var child in childStates.ToArray())
             {
                 child.LateUpdateRecursively();
             }
