@@ -39,7 +39,7 @@ public class GameManager : Ex.MonoBehaviourEx
     private Floor collidedFloor = null;
     private float touchedTime = 0f;
     private long score = 0L;
-    private long score2 = 0L;
+    private long scoreCheck = 0L;
     private int currentLevel = 0;
 
     #endregion
@@ -66,7 +66,7 @@ public class GameManager : Ex.MonoBehaviourEx
             SocialManager.Instance.UserDataIsDirty = true;
             SocialManager.Instance.UserData.prevScore = SocialManager.Instance.UserData.score;
             SocialManager.Instance.UserData.score = this.score;
-            SocialManager.Instance.UserData.score2 = this.score2;
+            SocialManager.Instance.UserData.scoreCheck = this.scoreCheck;
             if (SocialManager.Instance.UserData.highScore < this.score)
             {
                 SocialManager.Instance.UserData.prevHighScore = SocialManager.Instance.UserData.highScore;
@@ -84,7 +84,7 @@ public class GameManager : Ex.MonoBehaviourEx
             this.currentMovingDirection = MovingDirection.Forward;
             this.touchedTime = 0f;
             this.score = 0L;
-            this.score2 = 0L;
+            this.scoreCheck = 0L;
 
             this.readyState.ParentState.ActiveState(this.readyState);
             return;
@@ -168,9 +168,9 @@ public class GameManager : Ex.MonoBehaviourEx
         }
 
         var currentFloorCountForLevel = this.floorCount / this.floorGenerator.floorCountPerColorChanging;
-        if (this.score * -2 != this.score2)
+        if (this.score * -2 != this.scoreCheck)
         {
-            this.score = this.score2 / -2;
+            this.score = this.scoreCheck / -2;
         }
 
         if (this.collidedFloor != this.cubeRoll.collidedFloor)
@@ -178,7 +178,7 @@ public class GameManager : Ex.MonoBehaviourEx
             this.collidedFloor = this.cubeRoll.collidedFloor;
             var collidedFloorScore = 1 + currentFloorCountForLevel * this.scoreIncreasePerLevel;
             this.score += collidedFloorScore;
-            this.score2 -= collidedFloorScore * 2;
+            this.scoreCheck -= collidedFloorScore * 2;
             ++this.floorCount;
         }
 

@@ -64,7 +64,7 @@ public class IdleState : Ex.GameState
         if (SocialManager.Instance.IsAuthenticated)
         {
             if (0L < SocialManager.Instance.UserData.score
-                && SocialManager.Instance.UserData.score == SocialManager.Instance.UserData.score2 / -2)
+                && SocialManager.Instance.UserData.score == SocialManager.Instance.UserData.scoreCheck / -2)
             {
                 yield return this.StartCoroutine(SocialManager.Instance.ReportScoreToLeaderboardCoroutine("YOUR_LEADERBOARD_ID", SocialManager.Instance.UserData.score));
             }

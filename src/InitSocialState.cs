@@ -60,7 +60,7 @@ public class InitSocialState : Ex.GameState
 
             if (SocialManager.Instance.IsAuthenticated
                 && (SocialManager.Instance.UserData.prevScore < SocialManager.Instance.UserData.score)
-                && SocialManager.Instance.UserData.score == SocialManager.Instance.UserData.score2 / -2L)
+                && SocialManager.Instance.UserData.score == SocialManager.Instance.UserData.scoreCheck / -2L)
             {
                 yield return this.StartCoroutine(SocialManager.Instance.ReportScoreToLeaderboardCoroutine("YOUR_LEADERBOARD_ID", SocialManager.Instance.UserData.score));
             }

@@ -282,7 +282,7 @@ public class SocialUserData
     [NonSerialized]
     public long score = 0;
     [NonSerialized]
-    public long score2 = 0;
+    public long scoreCheck = 0;
     [NonSerialized]
     public long prevScore = 0;
     public long highScore = 0;
