@@ -109,8 +109,8 @@ public class FloorGenerator : Ex.MonoBehaviourEx
 
         floor.transform.position = this.cursor;
         floor.transform.rotation = Quaternion.identity;
-        this.cursor.x += this.floorSize.x * (float)direction.x;
-        this.cursor.z += this.floorSize.z * (float)direction.y;
+        this.cursor.x += this.floorSize.x * direction.x;
+        this.cursor.z += this.floorSize.z * direction.y;
 
         var floorComp = floor.GetComponent<Floor>();
         if (floorComp != null)
